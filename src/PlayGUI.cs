@@ -1218,7 +1218,7 @@ public class PlayGUI : MonoBehaviour
 					GetPrefab("MagicPillarBlastYellow", ins_comboLast.transform.transform.position, 2).transform.rotation =
 						Quaternion.Euler(-90, 0, 0);
 
-					ScoreFX(row, col);
+					ScoreFX(col, row);
 
 					Destroy(ins_comboLast, 0.2f);
 				}

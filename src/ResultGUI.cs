@@ -121,6 +121,7 @@ public class ResultGUI : MonoBehaviour
         {
             return;
         }
+        SingletonMonoBehaviour<AdfuriManager>.Instance.setMovieRewardSrcObject(gameObject);
         SingletonMonoBehaviour<AdfuriManager>.Instance.playMovieReward(); 
     }
 

@@ -6,6 +6,9 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
+// The engine stand-in is static: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 public abstract class GameTest : IDisposable
 {
 	protected readonly string save_path;
