@@ -56,6 +56,9 @@ public class ResultTest : GameTest
 		Assert.Equal("500", Text("TextBestScore"));
 		Assert.Equal("(3位→2位)", Text("TextRank"));
 		Assert.Equal("30%", ChildText(GameObject.Find("ButtonPresent").transform, "Text"));
+		string json = File.ReadAllText(Path.Combine(save_path, "ncmb", "Ranking.json"));
+		Assert.Equal(5, Regex.Matches(json, "objectId").Count); // the player's row changed, none added
+		Assert.Contains("\"Score\": 500", json);
 		Assert.DoesNotContain("[exception]", Output);
 	}
 
@@ -70,6 +73,7 @@ public class ResultTest : GameTest
 		Assert.Contains("プレゼントの確率アップ", Uri.UnescapeDataString(Output));
 		Engine.Press("OnMovie");
 		Assert.Equal("100%", text.text);
+		Assert.False(Field<Button>(result, "button_movie").gameObject.activeSelf);
 		Engine.Run(0.3f);
 		Engine.Press("OnPresent");
 		Engine.Run(3f);
