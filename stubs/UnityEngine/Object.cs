@@ -202,9 +202,6 @@ namespace UnityEngine
 		public Component GetComponent( Type type ){
 			return game_object.GetComponent( type );
 		}
-		public T[] GetComponentsInChildren<T>( bool includeInactive = false ) where T : Component {
-			return game_object.GetComponentsInChildren<T>( includeInactive );
-		}
 	}
 
 	public class MonoBehaviour : Component

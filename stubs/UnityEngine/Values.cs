@@ -14,11 +14,8 @@ namespace UnityEngine
 		public static Vector2 one { get { return new Vector2( 1, 1 ); } }
 
 		public static Vector2 operator +( Vector2 a, Vector2 b ){ return new Vector2( a.x + b.x, a.y + b.y ); }
-		public static Vector2 operator -( Vector2 a, Vector2 b ){ return new Vector2( a.x - b.x, a.y - b.y ); }
-		public static Vector2 operator *( Vector2 a, float d ){ return new Vector2( a.x * d, a.y * d ); }
 		public static implicit operator Vector3( Vector2 v ){ return new Vector3( v.x, v.y, 0 ); }
 		public static implicit operator Vector2( Vector3 v ){ return new Vector2( v.x, v.y ); }
-		public override string ToString(){ return "(" + x + ", " + y + ")"; }
 	}
 
 	public struct Vector3
@@ -41,7 +38,6 @@ namespace UnityEngine
 		public static Vector3 operator -( Vector3 a, Vector3 b ){ return new Vector3( a.x - b.x, a.y - b.y, a.z - b.z ); }
 		public static Vector3 operator *( Vector3 a, float d ){ return new Vector3( a.x * d, a.y * d, a.z * d ); }
 		public static Vector3 Scale( Vector3 a, Vector3 b ){ return new Vector3( a.x * b.x, a.y * b.y, a.z * b.z ); }
-		public override string ToString(){ return "(" + x + ", " + y + ", " + z + ")"; }
 	}
 
 	// Holds Euler angles only: nothing here turns positions.
@@ -73,7 +69,6 @@ namespace UnityEngine
 		public Color( float r, float g, float b ) : this( r, g, b, 1 ){
 		}
 		public static Color white { get { return new Color( 1, 1, 1, 1 ); } }
-		public override string ToString(){ return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")"; }
 	}
 
 	public static class Mathf
@@ -81,7 +76,6 @@ namespace UnityEngine
 		public static float Abs( float f ){ return System.Math.Abs( f ); }
 		public static float Max( float a, float b ){ return System.Math.Max( a, b ); }
 		public static int Min( int a, int b ){ return System.Math.Min( a, b ); }
-		public static float Min( float a, float b ){ return System.Math.Min( a, b ); }
 		public static float Pow( float f, float p ){ return (float)System.Math.Pow( f, p ); }
 	}
 
