@@ -20,20 +20,11 @@ public class SqliteDatabase
 		if (!File.Exists(path))
 		{
 			string sql = File.ReadAllText(Path.Combine(UnityEngine.Application.streamingAssetsPath, "line.sql"));
-			try
+			using (SqliteConnection connection = Open())
+			using (SqliteCommand command = connection.CreateCommand())
 			{
-				using (SqliteConnection connection = Open())
-				using (SqliteCommand command = connection.CreateCommand())
-				{
-					command.CommandText = sql;
-					command.ExecuteNonQuery();
-				}
-			}
-			catch
-			{
-				// No half-made database is left behind for the next run.
-				File.Delete(path);
-				throw;
+				command.CommandText = sql;
+				command.ExecuteNonQuery();
 			}
 		}
 	}
