@@ -1046,12 +1046,13 @@ public class PlayGUI : MonoBehaviour
 			Destroy(cur_block, 0.25f);
 
 			Vector2 pos = new Vector2(cur_block.transform.position.x, group_player.transform.position.y -0.5f);
+			GameObject orb = cur_block;
 
 			// エフェクト
 			DOVirtual.DelayedCall(0.2f, () => { SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab("Prefab/effect_ray", pos, 3); }, true);
 
 			// 弾けるように
-			DOVirtual.DelayedCall(0.2f, () => { cur_block.GetComponent<Image>().Spread(2, 0.5f); }, true);
+			DOVirtual.DelayedCall(0.2f, () => { orb.GetComponent<Image>().Spread(2, 0.5f); }, true);
 
 			// SE再生
 			DOVirtual.DelayedCall(0.2f, () => { SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_tama", 0); }, true);

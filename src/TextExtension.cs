@@ -17,7 +17,7 @@ public static class TextExtension {
 		//意味なしだけど初期化たてまくり
 		txt.color = new Color( txt.color.r ,txt.color.g ,txt.color.b ,1);
 		
-		Vector2 base_pos = txt.transform.position ;
+		Vector3 base_pos = txt.transform.position ;
 		
 		float move_val = 0.2f ;
 		

@@ -3,6 +3,7 @@ using System.Linq;
 using System.IO;
 using System.Text.Json;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class PlayTest : GameTest
@@ -157,6 +158,8 @@ public class PlayTest : GameTest
 	public void EqualPanelsChainAndTheCharacterPanelMatchesAnyNumber()
 	{
 		Begin(1);
+		// A camera-space canvas stands in front of the camera.
+		GameObject.Find("Canvas").transform.position = new Vector3(0, 0, 100);
 		// 1 shot onto 2, 1: 1+1 makes 2, 2+2 makes 3 (score 1 + 2^3 x 2).
 		Panel(Column(0)[0]).SetValue(2);
 		Panel(Column(0)[1]).SetValue(1);
@@ -167,6 +170,10 @@ public class PlayTest : GameTest
 		Assert.Equal(3, Top(Column(0)).GetValue());
 		Assert.Equal("17", Text("TextScore"));
 		Assert.Contains("[sound] se_combo2", Output);
+		// The "×2" label rises and is put back in place on the canvas.
+		Text combo = Field<Dictionary<string, List<GameObject>>>(SingletonMonoBehaviour<PrefabPoolManager>.Instance, "pool")["Prefab/TextCombo"][0].GetComponent<Text>();
+		Assert.Equal("", combo.text);
+		Assert.Equal(100, combo.transform.position.z);
 
 		// The character panel shot onto 3 makes 4.
 		Top(Column(4)).SetValue(0);
