@@ -11,7 +11,7 @@ public static class ButtonExtension {
 	public static void SetEnable( this Button btn , bool enable ){
 		btn.interactable = enable ;
 		
-		Color col = ((Text)btn.transform.FindChild("Text").GetComponent<Text>()).color ;
+		Color col = btn.transform.FindChild("Text").GetComponent<Text>().color ;
 
 		if( enable ){
 			col.a = 1;

@@ -100,7 +100,7 @@ public class CommonManager : SingletonMonoBehaviour<CommonManager> {
 	//タッチした場所
 	public Collider2D getTouchCollider2D(float touch_x, float touch_y)
 	{
-	    Vector2 touchPos = (Vector2)Camera.main.ScreenToWorldPoint(new Vector2(touch_x, touch_y));
+	    Vector2 touchPos = Camera.main.ScreenToWorldPoint(new Vector2(touch_x, touch_y));
 	    
 	    return Physics2D.OverlapPoint(touchPos);
 	}

@@ -22,7 +22,7 @@ public static class ImageExtension {
 		rt.sizeDelta = rt_img.sizeDelta ;
 
 		clone.AddComponent(typeof(Image));
-		clone.GetComponent<Image>().sprite = img.GetComponent<Image>().sprite ;
+		clone.GetComponent<Image>().sprite = img.sprite ;
 
 		clone.transform.DOScale( scale , del_time ) ;
 		clone.GetComponent<Image>().DOFade( 0 , del_time );
@@ -43,7 +43,7 @@ public static class ImageExtension {
 		rt.sizeDelta = rt_img.sizeDelta ;
 		
 		clone.AddComponent(typeof(Image));
-		clone.GetComponent<Image>().sprite = img.GetComponent<Image>().sprite ;
+		clone.GetComponent<Image>().sprite = img.sprite ;
 		
 		clone.transform.DOScale( scale , del_time ) ;
 		clone.GetComponent<Image>().DOFade( 0 , del_time );

@@ -785,7 +785,7 @@ public class PlayGUI : MonoBehaviour
 
 
 				GameObject ins_comboLast = SingletonMonoBehaviour<PrefabPoolManager>.Instance.
-					GetPrefab(effect, prev.transform.transform.position, 2);
+					GetPrefab(effect, prev.transform.position, 2);
 
 				ins_comboLast.transform.rotation =
 					Quaternion.Euler(-90, 0, 0);
@@ -795,13 +795,13 @@ public class PlayGUI : MonoBehaviour
 				{
 
 					GameObject ins_novaLast = SingletonMonoBehaviour<PrefabPoolManager>.Instance.
-						GetPrefab("MagicNovaYellow", prev.transform.transform.position, 2);
+						GetPrefab("MagicNovaYellow", prev.transform.position, 2);
 				}
 
 
 				if (count > 1)
 				{
-					ShowText("<size=80>×</size>" + count, new Vector2(prev.transform.transform.localPosition.x + 30, prev.transform.transform.localPosition.y + 70), 100);
+					ShowText("<size=80>×</size>" + count, new Vector2(prev.transform.localPosition.x + 30, prev.transform.localPosition.y + 70), 100);
 				}
 
 				block_list[x].Remove(prev);
@@ -1181,7 +1181,7 @@ public class PlayGUI : MonoBehaviour
 
 			// 効果
 			GameObject ins_comboLast = SingletonMonoBehaviour<PrefabPoolManager>.Instance.
-				GetPrefab("MagicPillarBlastYellow", next_block.transform.transform.position, 2);
+				GetPrefab("MagicPillarBlastYellow", next_block.transform.position, 2);
 
 			ins_comboLast.transform.rotation =
 				Quaternion.Euler(-90, 0, 0);
@@ -1216,7 +1216,7 @@ public class PlayGUI : MonoBehaviour
 					ins_comboLast.GetComponent<Image>().Spread(1.8f, 0.5f);
 
 					SingletonMonoBehaviour<PrefabPoolManager>.Instance.
-					GetPrefab("MagicPillarBlastYellow", ins_comboLast.transform.transform.position, 2).transform.rotation =
+					GetPrefab("MagicPillarBlastYellow", ins_comboLast.transform.position, 2).transform.rotation =
 						Quaternion.Euler(-90, 0, 0);
 
 					ScoreFX(col, row);
@@ -1232,7 +1232,7 @@ public class PlayGUI : MonoBehaviour
 
 			// 効果
 			GameObject ins_comboLast = SingletonMonoBehaviour<PrefabPoolManager>.Instance.
-				GetPrefab("MagicPillarBlastYellow", cur_block.transform.transform.position, 2);
+				GetPrefab("MagicPillarBlastYellow", cur_block.transform.position, 2);
 
 			ins_comboLast.transform.rotation =
 				Quaternion.Euler(-90, 0, 0);

@@ -482,7 +482,7 @@ public class ResultGUI : MonoBehaviour
         this.group_chara = GameObject.Find("GroupChara");
         this.image_chara = GameObject.Find("ImageChara").GetComponent<Image>();
         this.chara_no = SingletonMonoBehaviour<CharactorManager>.Instance.GetNo();
-        this.image_chara.GetComponent<Image>().sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite(this.chara_no);
+        this.image_chara.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite(this.chara_no);
         group_chara.transform.DOLocalMoveFromX(-1400, 0.5f, 0f);
         image_chara.transform.DoRotateLoop(-2f, 2f);
 

@@ -395,22 +395,22 @@ public class TitleGUI: MonoBehaviour {
 		get_no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange( 1, 110, -1 );
 		Sprite sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite( get_no );
 
-		GameObject ins = Resources.Load<GameObject>( "prefab/Bonus" ) as GameObject;
+		GameObject ins = Resources.Load<GameObject>( "prefab/Bonus" );
 		ins = Instantiate<GameObject>( ins );
 		ins.GetComponent<ScriptBonus>().SetData( sprite, 0f );
 		ins.transform.SetParent( canvas.transform, false );
 
-		ins = Resources.Load<GameObject>( "prefab/Bonus" ) as GameObject;
+		ins = Resources.Load<GameObject>( "prefab/Bonus" );
 		ins = Instantiate<GameObject>( ins );
 		ins.transform.SetParent( canvas.transform, false );
 		ins.GetComponent<ScriptBonus>().SetData( sprite, 0.4f );
 
-		ins = Resources.Load<GameObject>( "prefab/Bonus" ) as GameObject;
+		ins = Resources.Load<GameObject>( "prefab/Bonus" );
 		ins = Instantiate<GameObject>( ins );
 		ins.transform.SetParent( canvas.transform, false );
 		ins.GetComponent<ScriptBonus>().SetData( sprite, 0.8f );
 
-		ins = Resources.Load<GameObject>( "prefab/Bonus" ) as GameObject;
+		ins = Resources.Load<GameObject>( "prefab/Bonus" );
 		ins = Instantiate<GameObject>( ins );
 		ins.transform.SetParent( canvas.transform, false );
 		ins.GetComponent<ScriptBonus>().SetData( sprite, 1.2f );
