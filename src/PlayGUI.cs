@@ -794,7 +794,7 @@ public class PlayGUI : MonoBehaviour
 				if (16 <= count)
 				{
 
-					GameObject ins_novaLast = SingletonMonoBehaviour<PrefabPoolManager>.Instance.
+					SingletonMonoBehaviour<PrefabPoolManager>.Instance.
 						GetPrefab("MagicNovaYellow", prev.transform.position, 2);
 				}
 

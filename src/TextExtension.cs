@@ -30,8 +30,8 @@ public static class TextExtension {
 		
 		// With the default of 0.8 s, the label rises 0.2 world units in 0.1 s and falls back from
 		// 0.1 s to 0.5 s. At 0.8 s it is cleared and put back in place.
-		Tweener tween1 = txt.transform.DOMoveY( base_pos.y + move_val , 0.1f );
-		Tweener tween2 = txt.transform.DOMoveY( base_pos.y , time/2 ).SetDelay( 0.1f ).SetEase( Ease.InExpo );
+		txt.transform.DOMoveY( base_pos.y + move_val , 0.1f );
+		txt.transform.DOMoveY( base_pos.y , time/2 ).SetDelay( 0.1f ).SetEase( Ease.InExpo );
 
 		DOVirtual.DelayedCall( time , ()=>{
 			txt.text = string.Empty ;
@@ -58,10 +58,10 @@ public static class TextExtension {
 
 		// Relative, so the value is added to the current scale: from 1 with 1.2 it grows to 2.2 in
 		// the first half, then the text fades out in the second half.
-		Tweener tween1 = txt.transform.DOScale( scale , time/2 ).SetRelative() ;
-		Tweener tween2 = txt.DOFade( 0 , time/2 ).SetDelay( time/2 );
+		txt.transform.DOScale( scale , time/2 ).SetRelative() ;
+		txt.DOFade( 0 , time/2 ).SetDelay( time/2 );
 		if( o != null ){
-			Tweener tween3 = o.DOFade( 0 , time/2 ).SetDelay( time/2 );
+			o.DOFade( 0 , time/2 ).SetDelay( time/2 );
 		}
 		DOVirtual.DelayedCall( time , ()=>{
 			txt.text = string.Empty ;

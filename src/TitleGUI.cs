@@ -452,7 +452,7 @@ public class TitleGUI: MonoBehaviour {
 			SingletonMonoBehaviour<DataBaseManager>.Instance.AddChara(get_no);
 			SingletonMonoBehaviour<CharactorManager>.Instance.UpdateCharaList();
 
-			var waitCallExplodeEffect = DOVirtual.DelayedCall( 0.2f, delegate {
+			DOVirtual.DelayedCall( 0.2f, delegate {
 				effect_bonus.SetActive( true );
 			});
 		}
@@ -462,7 +462,7 @@ public class TitleGUI: MonoBehaviour {
 		image_present.gameObject.SetActive( true );
 		image_present.transform.SetLocalPosY( 0f );
 
-		var tween = image_present.transform.DOScaleFromTo( 0f, 1f, 0.4f, 0f ).SetEase(Ease.OutBack);
+		image_present.transform.DOScaleFromTo( 0f, 1f, 0.4f, 0f ).SetEase(Ease.OutBack);
 		image_present_chara.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite( get_no );
 		image_present_chara.transform.DOLocalMoveY( 30f, 0.3f, false ).SetRelative().SetLoops( 2, LoopType.Yoyo );
 		image_present_chara.transform.DoRotateLoop( 2f, 2f );
