@@ -99,8 +99,8 @@ public class PlayGUI : MonoBehaviour
 	private GameObject text_score_up;
 
 	// ラインとグループ
-	private Image[] image_line = new Image[5];
-	private float[] line_x = new float[5];
+	private Image[] image_line = new Image[MAX_ROW];
+	private float[] line_x = new float[MAX_ROW];
 
 
 	private Text text_tutorial;
@@ -471,7 +471,7 @@ public class PlayGUI : MonoBehaviour
 				continue;
 			}
 
-			if (block_list[i].Count < 5)
+			if (block_list[i].Count < MAX_ROW)
 			{
 				is_selected_line = false;
 				break;
@@ -484,7 +484,7 @@ public class PlayGUI : MonoBehaviour
 			// 空きがあるかどうか
 			for (int i = 0; i < MAX_ROW; ++i)
 			{
-				if (block_list[i].Count < 5 && action_line[i] <= 0)
+				if (block_list[i].Count < MAX_ROW && action_line[i] <= 0)
 				{
 					is_full = false;
 					break;
@@ -512,20 +512,20 @@ public class PlayGUI : MonoBehaviour
 				if (mode_type == TYPE_PUZZLE || mode_type == TYPE_TUTORIAL)
 				{
 					// ランダムで現在行以外の場合
-					if (run_line [next_line] == null && block_list [next_line].Count < 5)
+					if (run_line [next_line] == null && block_list [next_line].Count < MAX_ROW)
 					{
 						break;
 					}
 				} else if (mode_type == TYPE_ACTION)
 				{
 					// 打ち出し待機時間を経過していて、それが最大行数でない場合
-					if (action_line [next_line] <= 0 && block_list [next_line].Count < 5)
+					if (action_line [next_line] <= 0 && block_list [next_line].Count < MAX_ROW)
 					{
 						break;
 					}
 
 					// 空いた行がある場合、滑らかにするためにそこから選出
-					if (is_full && block_list [next_line].Count < 5)
+					if (is_full && block_list [next_line].Count < MAX_ROW)
 					{
 						break;
 					}
@@ -554,7 +554,7 @@ public class PlayGUI : MonoBehaviour
 		{
 			val = -1;
 			is_tama = true;
-		} else if (SingletonMonoBehaviour<CommonManager> .Instance.GetRandom (1, (int)(20f + (110f - SingletonMonoBehaviour<CharactorManager>.Instance.GetCharaCount()) * 20f / 110f)))
+		} else if (SingletonMonoBehaviour<CommonManager> .Instance.GetRandom (1, (int)(20f + (CharactorManager.MAX_CHARA - SingletonMonoBehaviour<CharactorManager>.Instance.GetCharaCount()) * 20f / CharactorManager.MAX_CHARA)))
 		{
 			// 便利
 			val = 0;
@@ -1471,7 +1471,7 @@ public class PlayGUI : MonoBehaviour
 			// 補充
 			cur_block = SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab("Prefab/Panel");
 			cur_block.transform.SetParent(canvas.transform, false);
-			cur_block.transform.localPosition = new Vector3(getX(cur_line), getY(5), 0);
+			cur_block.transform.localPosition = new Vector3(getX(cur_line), getY(MAX_ROW), 0);
 			cur_block.GetComponent<ScriptPanel>().SetValue(1);
 
 			// 拡大縮小
@@ -1529,7 +1529,7 @@ public class PlayGUI : MonoBehaviour
 			// 補充
 			cur_block = SingletonMonoBehaviour<PrefabPoolManager>.Instance.GetPrefab("Prefab/Panel");
 			cur_block.transform.SetParent(canvas.transform, false);
-			cur_block.transform.localPosition = new Vector3(getX(cur_line), getY(5), 0);
+			cur_block.transform.localPosition = new Vector3(getX(cur_line), getY(MAX_ROW), 0);
 			cur_block.GetComponent<ScriptPanel>().SetValue(1);
 
 			// 拡大縮小
@@ -2016,7 +2016,7 @@ public class PlayGUI : MonoBehaviour
 
 				if (is_catch && cur_block != null)
 				{
-					cur_block.transform.localPosition = new Vector3(getX(cur_line), getY(5), 0);
+					cur_block.transform.localPosition = new Vector3(getX(cur_line), getY(MAX_ROW), 0);
 				}
 
 				JumpPlayer();

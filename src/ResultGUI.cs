@@ -349,11 +349,11 @@ public class ResultGUI : MonoBehaviour
 
         this.image_ranking = GameObject.Find("ImageRanking").GetComponent<Image>();
         this.image_ranking_chara1 = GameObject.Find("ImageRankingChara1").GetComponent<Image>();
-        int ranking_chara_no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, 110, -1);
+        int ranking_chara_no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, CharactorManager.MAX_CHARA, -1);
         image_ranking_chara1.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite(ranking_chara_no);
         image_ranking_chara1.transform.DoRotateLoop(2f, 2f);
         this.image_ranking_chara2 = GameObject.Find("ImageRankingChara2").GetComponent<Image>();
-        image_ranking_chara2.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite(SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, 110, ranking_chara_no));
+        image_ranking_chara2.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite(SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, CharactorManager.MAX_CHARA, ranking_chara_no));
         image_ranking_chara2.transform.DoRotateLoop(-2f, 2f);
         this.text_ranking = GameObject.Find("TextRanking").GetComponent<Text>();
         this.text_loading = GameObject.Find("TextLoading").GetComponent<Text>();
@@ -531,7 +531,7 @@ public class ResultGUI : MonoBehaviour
             //  登場アニメーション
             float by = button_present.transform.localPosition.y;
             button_present.transform.SetLocalPosY(1200f);
-            button_present.transform.DOLocalMoveY(by, 1f).SetDelay(0.6f + 0).SetEase(Ease.OutBounce);
+            button_present.transform.DOLocalMoveY(by, 1f).SetDelay(0.6f).SetEase(Ease.OutBounce);
             this.image_shadow.transform.DOScale(1f, 0.2f).SetDelay(0.6f);
             this.tween_present = button_present.transform.DOScale(0.9f, 0.5f).SetDelay(1.6f).SetLoops(-1, LoopType.Yoyo);
             text_present.text = present.ToString() + "%";
@@ -593,7 +593,7 @@ public class ResultGUI : MonoBehaviour
         yield return new WaitForSeconds(0.3f);
 
         SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_bonus", 0f);
-        this.get_no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, 110, -1);
+        this.get_no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, CharactorManager.MAX_CHARA, -1);
 
         Sprite star_sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite(this.get_no);
 

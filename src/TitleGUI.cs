@@ -392,7 +392,7 @@ public class TitleGUI: MonoBehaviour {
 
 		SingletonMonoBehaviour<AudioManager>.Instance.PlaySE( "se_bonus", 0f );
 
-		get_no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange( 1, 110, -1 );
+		get_no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange( 1, CharactorManager.MAX_CHARA, -1 );
 		Sprite sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite( get_no );
 
 		GameObject ins = Resources.Load<GameObject>( "prefab/Bonus" );
@@ -568,11 +568,11 @@ public class TitleGUI: MonoBehaviour {
 
 		group_title.transform.DOLocalMoveX( 1400f, 0.3f, false );
 
-		image_option_chara1.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite( SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange( 1, 110, -1 ) );
+		image_option_chara1.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite( SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange( 1, CharactorManager.MAX_CHARA, -1 ) );
 		image_option_chara1.transform.DOScaleFromTo( 0f, 1f, 0.2f, 0f ).SetDelay( 0.5f );
-		image_option_chara2.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite( SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange( 1, 110, -1 ) );
+		image_option_chara2.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite( SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange( 1, CharactorManager.MAX_CHARA, -1 ) );
 		image_option_chara2.transform.DOScaleFromTo( 0f, 1f, 0.2f, 0f ).SetDelay( 1.0f );
-		image_option_chara3.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite( SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange( 1, 110, -1 ) );
+		image_option_chara3.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite( SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange( 1, CharactorManager.MAX_CHARA, -1 ) );
 		image_option_chara3.transform.DOScaleFromTo( 0f, 1f, 0.2f, 0f ).SetDelay( 1.5f );
 
 		is_option = true;
