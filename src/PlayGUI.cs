@@ -736,7 +736,7 @@ public class PlayGUI : MonoBehaviour
 				last.transform.DOLocalMoveY(getY(block_list[x].Count - 2), 0.2f);
 
 				// 縮小
-				prev.transform.DOScale(ACTION_NONE, 0.2f);
+				prev.transform.DOScale(1.2f, 0.2f);
 
 				// 手前に表示
 				prev.transform.SetAsLastSibling();
@@ -1116,8 +1116,8 @@ public class PlayGUI : MonoBehaviour
 
 		text_move.transform.SetLocalPosX(1400);
 		text_move.transform.DOLocalMoveX(80, 0.2f);
-		text_move.transform.DOLocalMoveX(0, ACTION_NONE).SetDelay(0.2f);
-		text_move.transform.DOLocalMoveX(-1400, 0.2f).SetDelay(ACTION_NONE);
+		text_move.transform.DOLocalMoveX(0, 1.2f).SetDelay(0.2f);
+		text_move.transform.DOLocalMoveX(-1400, 0.2f).SetDelay(1.2f);
 	}
 
 	/// <summary>
