@@ -28,22 +28,22 @@ public class DataBaseManager : SingletonMonoBehaviour<DataBaseManager> {
 	//DB更新
 	public void SetData( string field , int val ){
 		// field goes into the statement as a column name, so it must be a real column of Main.
-		string del = "update Main set "+field+" = " + val ;
-		sqlDB.ExecuteQuery(del);
+		string query = "update Main set "+field+" = " + val ;
+		sqlDB.ExecuteQuery(query);
 	}
 	//DB更新
 	public void SetData( string field , string val ){
 		// A null value becomes empty, and single quotes are doubled so the value stays one SQL
 		// literal: it's becomes 'it''s'.
-		string del = "update Main set "+field+" = '" + (val ?? string.Empty).Replace("'", "''") + "'" ;
-		sqlDB.ExecuteQuery(del);
+		string query = "update Main set "+field+" = '" + (val ?? string.Empty).Replace("'", "''") + "'" ;
+		sqlDB.ExecuteQuery(query);
 	}
 	//DB更新
 	public void SetData( string field , DateTime val ){
 		// Written with DateTime's default ToString, so the text follows the current culture's
 		// format.
-		string del = "update Main set "+field+" = '" + val + "'" ;
-		sqlDB.ExecuteQuery(del);
+		string query = "update Main set "+field+" = '" + val + "'" ;
+		sqlDB.ExecuteQuery(query);
 	}
 
 	//DBから情報を取得

@@ -1203,25 +1203,25 @@ public class PlayGUI : MonoBehaviour
 					// 効果
 					SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_impact", 0);
 
-					GameObject ins_comboLast = block_list[col][row];
+					GameObject block = block_list[col][row];
 
 					// ボーナス計算
-					bonus = (int)Mathf.Pow(ins_comboLast.GetComponent<ScriptPanel>().GetValue(), 3);
+					bonus = (int)Mathf.Pow(block.GetComponent<ScriptPanel>().GetValue(), 3);
 
 					if (bonus > 0)
 					{
 						bonus_total += bonus;
 					}
 
-					ins_comboLast.GetComponent<Image>().Spread(1.8f, 0.5f);
+					block.GetComponent<Image>().Spread(1.8f, 0.5f);
 
 					SingletonMonoBehaviour<PrefabPoolManager>.Instance.
-					GetPrefab("MagicPillarBlastYellow", ins_comboLast.transform.position, 2).transform.rotation =
+					GetPrefab("MagicPillarBlastYellow", block.transform.position, 2).transform.rotation =
 						Quaternion.Euler(-90, 0, 0);
 
 					ScoreFX(col, row);
 
-					Destroy(ins_comboLast, 0.2f);
+					Destroy(block, 0.2f);
 				}
 			}
 		}

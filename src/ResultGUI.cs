@@ -537,10 +537,10 @@ public class ResultGUI : MonoBehaviour
             text_present.text = present.ToString() + "%";
         }
 
-        StartCoroutine(ResultCotoueine(is_best, play_count));
+        StartCoroutine(ResultCoroutine(is_best, play_count));
     }
 
-    IEnumerator ResultCotoueine(bool is_best, int play_count)
+    IEnumerator ResultCoroutine(bool is_best, int play_count)
     {
         yield return new WaitForSeconds(0.4f);
         button_review.transform.DOScaleFromTo(0f, 1f, 0.2f, 0.5f);

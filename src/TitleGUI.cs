@@ -727,5 +727,5 @@ public class TitleGUI: MonoBehaviour {
 			}
 		}
 	}
+	#endregion
 }
-#endregion
